@@ -333,14 +333,6 @@ public class DanceController : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             // Escape quits from the menu and otherwise ends the current run.
-            if (isGameOver)
-            {
-                Application.Quit();
-            }
-            else
-            {
-                GameOver();
-            }
             if (gameType == "hero")
             {
                 GameOver();
