@@ -376,6 +376,8 @@ public class DanceController : MonoBehaviour
                     }
                 }
             }
+            // The seed is the target too when no raw is nearer, unless every raw is done.
+            nearestRaw.isThisNextAction = !nearestRaw.isThisActionIsDone;
         }
         else
         {
