@@ -22,7 +22,7 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             GameObject go = (GameObject)obj;
-            foreach (GameObject child in GameObject.scene.Where(g => g.transform.parent == go.transform).ToList())
+            foreach (GameObject child in go.Children())
             {
                 Destroy(child);
             }
@@ -109,6 +109,11 @@ namespace UnityEngine
             }
         }
 
+        internal List<GameObject> Children()
+        {
+            return scene.Where(g => g.transform.parent == transform).ToList();
+        }
+
         internal static GameObject Clone(GameObject original)
         {
             GameObject copy = new GameObject(original.name + "(Clone)");
@@ -121,7 +126,7 @@ namespace UnityEngine
                 clone.gameObject = copy;
                 copy.components.Add(clone);
             }
-            foreach (GameObject child in scene.Where(g => g.transform.parent == original.transform).ToList())
+            foreach (GameObject child in original.Children())
             {
                 GameObject childCopy = Clone(child);
                 childCopy.transform.position = child.transform.position;

@@ -90,7 +90,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static double timeAsDouble { get; internal set; }
-        public static float time { get { return (float)timeAsDouble; } }
         public static int frameCount { get; internal set; }
     }
 
