@@ -383,7 +383,8 @@ public class DanceController : MonoBehaviour
         {
             foreach (RawWithParam rp in list_Raws)
             {
-                if (Vector3.Distance(nearestRaw.goRaw.transform.position, goPos1.transform.position) > Vector3.Distance(rp.goRaw.transform.position, goPos1.transform.position))
+                // A nearest raw that has flown out and been destroyed gives way to any raw.
+                if (!list_Raws.Contains(nearestRaw) || Vector3.Distance(nearestRaw.goRaw.transform.position, goPos1.transform.position) > Vector3.Distance(rp.goRaw.transform.position, goPos1.transform.position))
                 {
                     if (!rp.isThisActionIsDone)
                     {
@@ -469,7 +470,7 @@ public class DanceController : MonoBehaviour
                     goSuccess.SetActive(true);
                     goSuccess.GetComponent<Animator>().Play("Table_text");
                 }
-                else if (temPoints > maxPointReward * 0.3f && temPoints < maxPointReward * 0.6f)
+                else if (temPoints >= maxPointReward * 0.3f && temPoints < maxPointReward * 0.6f)
                 {
                     goCool.SetActive(true);
                     goCool.GetComponent<Animator>().Play("Table_text");
@@ -546,6 +547,8 @@ public class DanceController : MonoBehaviour
         else
         {
             isMaxLevelReached = true;
+            // PointsWorker refreshes the level text only below max level.
+            textCurrentLevel.text = level.ToString();
         }
     }
     IEnumerator PointsWorker()
@@ -583,6 +586,8 @@ public class DanceController : MonoBehaviour
                     else
                     {
                         isMaxLevelReached = true;
+                        PlayerPrefs.SetInt("level", level);
+                        PlayerPrefs.Save();
                         Debug.Log("MAXLEVEL");
                         componentAnalitycs.LogEvent(new EventHitBuilder()
                                                 .SetEventCategory("Level")
@@ -686,7 +691,11 @@ public class DanceController : MonoBehaviour
         goMenu.SetActive(true);
         goMenu.GetComponent<Animator>().Play("Menu_Hide");
         StopAllCoroutines();
-        // Clearing the list does not destroy the raw GameObjects it held.
+        // Raws still flying out of the last run are destroyed, as GameOverCo no longer runs.
+        foreach (RawWithParam rw in list_Raws)
+        {
+            Destroy(rw.goRaw);
+        }
         list_Raws.Clear();
         // This toggles rather than sets, so it enters play only when isGameOver is true on entry.
         isGameOver = !isGameOver;
@@ -719,6 +728,10 @@ public class DanceController : MonoBehaviour
         goMenu.SetActive(true);
         goMenu.GetComponent<Animator>().Play("Menu_Hide");
         StopAllCoroutines();
+        foreach (RawWithParam rw in list_Raws)
+        {
+            Destroy(rw.goRaw);
+        }
         list_Raws.Clear();
 
 

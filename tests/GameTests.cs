@@ -127,6 +127,16 @@ public class GameTests : IDisposable
         Assert.True(first.transform.position.x > 0);
         scene.Wait(1.3f);
         Assert.Equal(Arrows().Where(a => a != first).Max(a => a.transform.position.x), Green().transform.position.x);
+
+        // Faster arrows: the only one, swiped, is gone before the next comes, which is the target.
+        scene.Run("key Escape");
+        scene.Wait(2);
+        scene.Run("menu");
+        game.speedMove = 6;
+        scene.Run("hero");
+        Swipe(Angle(GreenAt(-0.1f)));
+        scene.Wait(2.1f);
+        Assert.Same(Arrows().Single(), Green());
     }
 
     [Fact]

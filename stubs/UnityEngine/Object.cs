@@ -27,6 +27,7 @@ namespace UnityEngine
                 Destroy(child);
             }
             GameObject.scene.Remove(go);
+            go.destroyed = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -44,15 +45,29 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        public readonly Transform transform;
+        readonly Transform ownTransform;
+        internal bool destroyed;
         public string tag = "Untagged";
         public bool activeSelf { get; private set; } = true;
 
         public GameObject(string name)
         {
             this.name = name;
-            transform = AddComponent<Transform>();
+            ownTransform = AddComponent<Transform>();
             scene.Add(this);
+        }
+
+        /// <summary>As in Unity, a destroyed object's transform can't be reached.</summary>
+        public Transform transform
+        {
+            get
+            {
+                if (destroyed)
+                {
+                    throw new System.InvalidOperationException("The GameObject " + name + " has been destroyed but is still accessed.");
+                }
+                return ownTransform;
+            }
         }
 
         public bool activeInHierarchy
