@@ -5,39 +5,37 @@ public class GetTexture : MonoBehaviour {
 	public GameObject circle;
 
 	public Color32 CurrentCorol, CurrentCorol2;
-	Color32[] mass;
+	Color32[] colors;
 	MeshRenderer mesh;
-	Light mesh2;
-	Color temp;
+	Light circleLight;
 
 	public int itemroad = 1;
 	float timer;
-	int i;
+	int picks;
 
 	// Use this for initialization
 	void Start ()
 	{
 		 // Color takes 0..1 floats, so each component above 1 clamps to 255 when converted to
 		 // Color32; the 225 blue ends up as 255 too.
-		 mass = new Color32[] { new Color (0, 0, 225), new Color (0, 255, 0), new Color (255, 0, 0), new Color (0, 255, 255), new Color (255, 0, 255), new Color (255, 255, 0) };
-		CurrentCorol = mass [Random.Range (0, 6)];
-		CurrentCorol2 = mass [Random.Range (0, 6)];
+		 colors = new Color32[] { new Color (0, 0, 225), new Color (0, 255, 0), new Color (255, 0, 0), new Color (0, 255, 255), new Color (255, 0, 255), new Color (255, 255, 0) };
+		CurrentCorol = colors [Random.Range (0, colors.Length)];
+		CurrentCorol2 = colors [Random.Range (0, colors.Length)];
 		mesh = gameObject.GetComponent<MeshRenderer>();
-		mesh2 = circle.GetComponent<Light>();
+		circleLight = circle.GetComponent<Light>();
 	}
 
 	// Update is called once per frame
 	void Update ()
 	{
 		timer += Time.deltaTime;
-		// i counts picks made, so a new target colour is chosen every two seconds; the first pick
-		// happens on the first frame because i starts at 0.
-		if (timer / 2 >= i)
+		// picks counts the picks made, so a new target colour is chosen every two seconds; the first
+		// pick happens on the first frame because picks starts at 0.
+		if (timer / 2 >= picks)
 		{
-			temp = mass [Random.Range (0, 6)];
-			CurrentCorol2 = temp;
+			CurrentCorol2 = colors [Random.Range (0, colors.Length)];
 			itemroad++;
-			i++;
+			picks++;
 		}
 
 		// Each channel steps by one per frame toward the target, so a full 0 to 255 swing takes
@@ -81,7 +79,7 @@ public class GetTexture : MonoBehaviour {
 		// Reading materials gives this renderer its own material instances rather than the shared
 		// one.
 		mesh.materials[0].color = CurrentCorol;
-		mesh2.color = CurrentCorol;
+		circleLight.color = CurrentCorol;
 
 
 	}
