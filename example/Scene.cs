@@ -244,7 +244,7 @@ public class Scene
         lines.Add(shown);
         lines.Add("arrows: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Select(r => string.Format(CultureInfo.InvariantCulture, "{0} x={1:0.00} {2}° {3}", r.gameObject.name, r.transform.position.x, r.transform.localEulerAngles.z, r.color.r == 0 ? "green" : "white"))));
         lines.Add(string.Format(CultureInfo.InvariantCulture, "room: ball {0}, walls {1}, stars {2}/{3}, floor {4}/{5}, track {6} | ball speed {7} | light {8} | lamp {9} | dancer x={10:0.00} state {11}",
-            ball.renderer.material.mainTexture?.name, starsMaterial.GetTexture("_Background")?.name, starsMaterial.GetTexture("_BigStars")?.name, starsMaterial.GetTexture("_SmallStars1")?.name,
+            ball.GetComponent<Renderer>().material.mainTexture?.name, starsMaterial.GetTexture("_Background")?.name, starsMaterial.GetTexture("_BigStars")?.name, starsMaterial.GetTexture("_SmallStars1")?.name,
             top.GetComponent<Renderer>().material.mainTexture?.name, floor.GetComponent<Renderer>().material.mainTexture?.name, ball.audio.clip?.name, ball.anim?.speed,
             lightSwitch.lightLeftWall.enabled ? "on" : "off", (Color32)lamp.GetComponent<MeshRenderer>().material.color, dancer.transform.position.x, game.animatorGirl.GetInteger("state")));
         return string.Join(Environment.NewLine, lines);

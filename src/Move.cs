@@ -10,7 +10,7 @@ public class Move : MonoBehaviour {
 	private Touch touch;
 
 	int count;
-	AdmobVNTIS_Interstitial x;
+	AdmobVNTIS_Interstitial interstitial;
 
 
 	public Animator Menu;
@@ -37,7 +37,7 @@ public class Move : MonoBehaviour {
 	void Start () 
 	{
 
-		x = GameObject.Find ("AdmobVNTISInterstitialObject").GetComponent ("AdmobVNTIS_Interstitial") as AdmobVNTIS_Interstitial;
+		interstitial = GameObject.Find ("AdmobVNTISInterstitialObject").GetComponent<AdmobVNTIS_Interstitial> ();
 
 		anim = this.gameObject.GetComponent<Animator>();
 
@@ -104,7 +104,7 @@ public class Move : MonoBehaviour {
 
 	public void NextBallTexture()
 	{
-		gameObject.GetComponent<Renderer>().renderer.material.mainTexture = list_ballTextures[DoRandomNext(list_ballTextures)];
+		gameObject.GetComponent<Renderer>().material.mainTexture = list_ballTextures[DoRandomNext(list_ballTextures)];
 	}
 
 	public void NextWallsTexture()
@@ -131,7 +131,7 @@ public class Move : MonoBehaviour {
 	{
 		// One pick is used for both top and floor so they always match.
 		int rand = DoRandomNext(list_floorTextures);
-		goFloorUp.GetComponent<Renderer>().renderer.material.mainTexture = list_floorTextures[rand];
-		goFloorDown.GetComponent<Renderer>().renderer.material.mainTexture = list_floorTextures[rand];
+		goFloorUp.GetComponent<Renderer>().material.mainTexture = list_floorTextures[rand];
+		goFloorDown.GetComponent<Renderer>().material.mainTexture = list_floorTextures[rand];
 	}
 }

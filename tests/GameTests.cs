@@ -316,7 +316,7 @@ public class GameTests : IDisposable
     public void TheRoomTakesRandomUnlockedTexturesWithMatchingPairs()
     {
         scene.Run("party");
-        Assert.Equal("ball_1", scene.ball.renderer.material.mainTexture.name);
+        Assert.Equal("ball_1", scene.ball.GetComponent<Renderer>().material.mainTexture.name);
         // Level 11: balls 1-3, walls 1, 2 and 4, floors 1-3 and stars 1-2 are unlocked.
         scene.Run("key S");
         scene.Wait(1.5f);
@@ -328,7 +328,7 @@ public class GameTests : IDisposable
             Assert.Same(stars.GetTexture("_MediumStars"), stars.GetTexture("_BigStars"));
             Assert.Same(stars.GetTexture("_SmallStars1"), stars.GetTexture("_SmallStarsQ"));
             Assert.Same(scene.top.GetComponent<Renderer>().material.mainTexture, scene.floor.GetComponent<Renderer>().material.mainTexture);
-            seen.UnionWith(new[] { scene.ball.renderer.material.mainTexture, stars.GetTexture("_Background"), stars.GetTexture("_BigStars"), stars.GetTexture("_SmallStars1"), scene.floor.GetComponent<Renderer>().material.mainTexture }.Select(t => t.name));
+            seen.UnionWith(new[] { scene.ball.GetComponent<Renderer>().material.mainTexture, stars.GetTexture("_Background"), stars.GetTexture("_BigStars"), stars.GetTexture("_SmallStars1"), scene.floor.GetComponent<Renderer>().material.mainTexture }.Select(t => t.name));
         }
         Assert.Equal(new[] { "ball_1", "ball_2", "ball_3", "floor_1", "floor_2", "floor_3", "stars_1", "stars_2", "walls_1", "walls_2", "walls_4" }, seen.OrderBy(n => n));
     }

@@ -101,11 +101,6 @@ namespace UnityEngine
             return components.OfType<T>().FirstOrDefault();
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => c.GetType().Name == type);
-        }
-
         public static GameObject Find(string name)
         {
             return scene.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -156,7 +151,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public string tag { get { return gameObject.tag; } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public T GetComponent<T>()
