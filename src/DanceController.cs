@@ -407,7 +407,7 @@ public class DanceController : MonoBehaviour
         rp.goRaw = Instantiate(goRawSource, goPos0.transform.position, Quaternion.identity) as GameObject;
         rp.currentRawLerpToNumber = 2;
         // The upper bound is exclusive, so each of the eight directions can be picked.
-        rp.rawDirection = (RawDirrection)System.Enum.ToObject(typeof(RawDirrection), Random.Range(0, System.Enum.GetValues(typeof(RawDirrection)).Length));
+        rp.rawDirection = (RawDirrection)Random.Range(0, System.Enum.GetValues(typeof(RawDirrection)).Length);
         rp.RotateRaw(rp);
         rp.isThisNextAction = _isThisNextAction;
         rp.number = _number;
@@ -564,7 +564,7 @@ public class DanceController : MonoBehaviour
                 // The bar shows the points still needed, as a share of the current level's span.
                 // With targets 100 and 250, level 1 and 180 points: 70 / 150 ≈ 0.47. The bar
                 // empties as the next level nears.
-                scrollbarLevel.value = float.Parse(poinsLeftToNextLevel.ToString()) / nextRANGELevelWillBeOver;
+                scrollbarLevel.value = (float)poinsLeftToNextLevel / nextRANGELevelWillBeOver;
                 textCurrentLevel.text = level.ToString();
                 // The comparison is strict, so points exactly equal to the target do not level up
                 // until one more point is earned.
